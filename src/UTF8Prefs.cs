@@ -1,0 +1,15 @@
+using UnityEngine;
+
+public class UTF8Prefs : MonoBehaviour
+{
+
+    void Start()
+    {
+
+    }
+
+    void Update()
+    {
+
+    }
+}
