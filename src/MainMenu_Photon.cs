@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using ExitGames.Client.Photon;
+using Hashtable = ExitGames.Client.Photon.Hashtable;
 
 /// <summary>
 /// Lobby and room controller; it survives scene loads and drives both the menu and the room roster.
@@ -318,6 +319,8 @@ public class MainMenu_Photon : Photon.MonoBehaviour
             {
                 isMapLoaded = true;
                 int mapIndex = (byte)PhotonNetwork.room.customProperties[MAP_NAME];
+                PhotonNetwork.isMessageQueueRunning = false;
+                this.@async = Application.LoadLevelAsync(this.allMaps[mapIndex].sceneFile.name);
             }
         }
         else
@@ -350,17 +353,17 @@ public class MainMenu_Photon : Photon.MonoBehaviour
     {
         Debug.Log("onJoinedRoom id =" + PhotonNetwork.player.ID);
         
-        // Throws if the room has no INTERVAL_START, which only OnCreatedRoom sets.
+        // INTERVAL_START is shared by the room's creator in OnCreatedRoom.
         this.intervalStartTime = (float)PhotonNetwork.room.customProperties[INTERVAL_START];
-        PhotonNetwork.player.customProperties[KILL] = (short)0;
-        PhotonNetwork.player.customProperties[DEATH] = (short)0;
+        PhotonNetwork.player.SetCustomProperties(CreateProp(KILL, (short)0));
+        PhotonNetwork.player.SetCustomProperties(CreateProp(DEATH, (short)0));
     }
     
     private void OnCreatedRoom()
     {
         Debug.Log("CreateRoom");
-        // The room creator sets the interval start to the current server time.
-        PhotonNetwork.room.customProperties[INTERVAL_START] = (float)PhotonNetwork.time;
+        // The room creator shares the interval start, the current server time, with every client.
+        PhotonNetwork.room.SetCustomProperties(CreateProp(INTERVAL_START, (float)PhotonNetwork.time));
     }
     
     void OnJoinedLobby()
