@@ -56,9 +56,10 @@ static class Game
         return room;
     }
 
+    /// <summary>Another client's player joins, with the scores that its MainMenu_Photon.OnJoinedRoom shares.</summary>
     public static PhotonPlayer Join(string name, object key = null, object value = null)
     {
-        Hashtable properties = new Hashtable();
+        Hashtable properties = new Hashtable { { "5", (short)0 }, { "6", (short)0 } };
         if (key != null)
             properties[key] = value;
         return PhotonServer.JoinCurrentRoom(name, properties);

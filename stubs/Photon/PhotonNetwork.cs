@@ -299,8 +299,7 @@ public static class PhotonServer
     /// <summary>Another client's player joins the room this client is in, with its properties.</summary>
     public static PhotonPlayer JoinCurrentRoom(string playerName, Hashtable properties)
     {
-        PhotonPlayer other = new PhotonPlayer(playerName);
-        other.customProperties.Merge(properties);
+        PhotonPlayer other = Other(playerName, properties);
         PhotonNetwork.room.Join(other);
         return other;
     }
@@ -311,13 +310,20 @@ public static class PhotonServer
         PhotonNetwork.rooms.First(r => r.players.Contains(other)).Leave(other);
     }
 
-    /// <summary>Another client holds a room of its own, on the server of the given version.</summary>
-    public static Room HoldRoom(string version, string roomName, RoomOptions options, string playerName)
+    /// <summary>Another client's player holds a room of its own, on the server of the given version.</summary>
+    public static Room HoldRoom(string version, string roomName, RoomOptions options, string playerName, Hashtable properties)
     {
         Room held = PhotonNetwork.Create(roomName, options, version);
         PhotonNetwork.rooms.Add(held);
-        held.Join(new PhotonPlayer(playerName));
+        held.Join(Other(playerName, properties));
         return held;
+    }
+
+    static PhotonPlayer Other(string playerName, Hashtable properties)
+    {
+        PhotonPlayer other = new PhotonPlayer(playerName);
+        other.customProperties.Merge(properties);
+        return other;
     }
 
     /// <summary>Forgets every room, the connection and the callbacks; the one local player object stays.</summary>
