@@ -31,12 +31,12 @@ static class Game
         Frames(3);
     }
 
-    /// <summary>The lobby scene, connected and in the lobby.</summary>
-    public static MainMenu_Photon Lobby()
+    /// <summary>The lobby scene after the given frames: with 4, connected and in the lobby.</summary>
+    public static MainMenu_Photon Lobby(int frames = 4)
     {
         Boot();
         SceneList.singleton.LoadLobbyMap();
-        Frames(4);
+        Frames(frames);
         return Find<MainMenu_Photon>();
     }
 

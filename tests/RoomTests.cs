@@ -12,12 +12,11 @@ public class RoomTests
         Assert.Equal("Guest", PhotonNetwork.player.name);
         Assert.Equal("JoinedLobby", main.labelConnectionState.text);
 
-        Game.Boot();
+        main = Game.Lobby(1);
         PlayerPrefs.SetString(MainMenu_Photon.PrefsKey.PLAYER_NAME, "Bob");
-        SceneList.singleton.LoadLobbyMap();
-        Game.Frames(2);
+        Game.Frames(1);
         Assert.Equal("Bob", PhotonNetwork.player.name);
-        Assert.Equal("Connecting", Game.Find<MainMenu_Photon>().labelConnectionState.text);
+        Assert.Equal("Connecting", main.labelConnectionState.text);
     }
 
     [Fact]
@@ -44,10 +43,7 @@ public class RoomTests
     [Fact]
     public void Filter_search_creates_the_room_and_shares_its_start_and_the_scores()
     {
-        Game.Boot();
-        SceneList.singleton.LoadLobbyMap();
-        Game.Frames(1);
-        MainMenu_Photon main = Game.Find<MainMenu_Photon>();
+        MainMenu_Photon main = Game.Lobby(1);
         main.FilterSearch();
         Game.Frames(3);
         Assert.False(PhotonNetwork.inRoom);
@@ -76,10 +72,7 @@ public class RoomTests
     [Fact]
     public void All_search_joins_a_room_that_another_client_holds()
     {
-        Game.Boot();
-        SceneList.singleton.LoadLobbyMap();
-        Game.Frames(1);
-        MainMenu_Photon main = Game.Find<MainMenu_Photon>();
+        MainMenu_Photon main = Game.Lobby(1);
         main.AllSearch();
         Game.Frames(3);
         Assert.False(PhotonNetwork.inRoom);
