@@ -78,9 +78,7 @@ public class MainMenu_Photon : Photon.MonoBehaviour
             {                
                 if (PhotonNetwork.isMasterClient)
                 {
-                    // This writes only the local copy of the room properties; nothing here calls
-                    // SetCustomProperties.
-                    PhotonNetwork.room.customProperties[INTERVAL_START] = (float)PhotonNetwork.time;
+                    PhotonNetwork.room.SetCustomProperties(CreateProp(INTERVAL_START, (float)PhotonNetwork.time));
                 }
                 
                 // Throws if INTERVAL_START is missing or not a float, since the cast is unboxing.
@@ -228,9 +226,9 @@ public class MainMenu_Photon : Photon.MonoBehaviour
 
         roomOptions.customRoomProperties = expectedCustumProperties;
 
-        // All players share one fixed room name, so these options apply only when the room is
-        // first created.
-        PhotonNetwork.JoinOrCreateRoom("room", roomOptions, TypedLobby.Default);
+        // The room is named after the chosen player count and mode, so only players who chose the
+        // same filters share it; these options apply only when the room is first created.
+        PhotonNetwork.JoinOrCreateRoom("room" + this.PlayerCount + this.gameMode, roomOptions, TypedLobby.Default);
         Debug.Log("filter search");
     }
 

@@ -31,8 +31,9 @@ public class ParameterMesure : MonoBehaviour
         pre = currentObj.transform.position;
 
         speedQueue.Enqueue(speed);
-        // Keeps about a fifth of a second of samples: at 60 fps, 12 values are averaged.
-        if (speedQueue.Count > 1f / Time.deltaTime / 5f)
+        // Keeps about a fifth of a second of samples, and always the newest: at 60 fps, 12 values
+        // are averaged.
+        if (speedQueue.Count > 1 && speedQueue.Count > 1f / Time.deltaTime / 5f)
             speedQueue.Dequeue();
     }
 

@@ -342,7 +342,7 @@ public class RoomCustomProp : MonoBehaviour
         if (r > currentDuration)
         {
             ResetStartTime();
-            currentRemainingTime = currentDuration;
+            r = currentDuration;
         }else if(r <= 0)
         {
             r = 0;
@@ -376,7 +376,7 @@ public class RoomCustomProp : MonoBehaviour
         {
             var pcp = new PlayerCustomProp(objs[0] as PhotonPlayer);
             var value = objs[1] as ExitGames.Client.Photon.Hashtable;
-            if(pcp.killCount >= 20)
+            if(pcp.killCount >= 20 && gameProgress == GameProgress.battle)
             {
                 NextGameProgress();
                 return;

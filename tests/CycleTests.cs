@@ -49,7 +49,13 @@ public class CycleTests
         Game.Frames(1);
         Assert.Equal(Battle, room.currentGameProgress);
 
-        new PlayerCustomProp(Game.Join("Cy")).killCount = 20;
+        PlayerCustomProp cy = new PlayerCustomProp(Game.Join("Cy"));
+        cy.killCount = 20;
+        Game.Frames(1);
+        Assert.Equal(Result, room.currentGameProgress);
+
+        // Kills stay for the result display: another change of Cy's does not end the result.
+        cy.deathCount = 1;
         Game.Frames(1);
         Assert.Equal(Result, room.currentGameProgress);
     }

@@ -20,7 +20,7 @@ public class RoomTests
     }
 
     [Fact]
-    public void Filter_toggles_count_only_when_checked()
+    public void Filter_toggles_count_only_when_checked_and_other_filters_get_another_room()
     {
         MainMenu_Photon main = Game.Lobby();
         Game.Find<UIToggle>("Players4").value = false;
@@ -32,6 +32,17 @@ public class RoomTests
         main.FilterSearch();
         Game.Frames(1);
         Assert.Equal(8, PhotonNetwork.room.maxPlayers);
+
+        // With other filters the search lands in a room of its own, not the 8-player one.
+        Game.Join("Bob");
+        PhotonNetwork.LeaveRoom();
+        Game.Frames(1);
+        Game.Find<UIToggle>("Players4").value = true;
+        Game.Find<UIToggle>("TeamDeathMatch").value = true;
+        main.FilterSearch();
+        Game.Frames(1);
+        Assert.Equal(4, PhotonNetwork.room.maxPlayers);
+        Assert.Equal((byte)MainMenu_Photon.GameMode.TeamDeathMatch, PhotonNetwork.room.customProperties["2"]);
 
         Common.RoomFilterGUI filter = Game.Find<Common.RoomFilterGUI>();
         filter.Player4();
@@ -51,7 +62,7 @@ public class RoomTests
         main.FilterSearch();
         Game.Frames(1);
         Room room = PhotonNetwork.room;
-        Assert.Equal("room", room.name);
+        Assert.Equal("room12TeamDeathMatch", room.name);
         Assert.True(room.open && room.visible);
         Assert.Equal(12, room.maxPlayers);
         Assert.Equal((short)600, room.customProperties["1"]);
