@@ -49,7 +49,7 @@ public class MainMenu_Photon : Photon.MonoBehaviour
     
     private bool isMapLoaded;
     public float intervalStartTime;
-    private AsyncOperation @async;
+    private AsyncOperation async;
     
     /// <summary>
     /// Seconds since the room's interval started, measured on the shared Photon server clock so all
@@ -216,9 +216,9 @@ public class MainMenu_Photon : Photon.MonoBehaviour
         roomOptions.isVisible = true;
         roomOptions.maxPlayers = this.PlayerCount;
         
-        // Casts match the byte and short types later unboxed from these keys; a different type
-        // would make those casts throw.
-        expectedCustumProperties[ROUND_DURATION] = (short)this.roundDuration;
+        // The short field and the byte cast match the types later unboxed from these keys; a
+        // different type would make those casts throw.
+        expectedCustumProperties[ROUND_DURATION] = this.roundDuration;
         expectedCustumProperties[GAME_MODE] = (byte)this.gameMode;
         // Random.Range with ints excludes the max, so the index is 0..Count-1; with no maps it is
         // always 0.
@@ -318,7 +318,7 @@ public class MainMenu_Photon : Photon.MonoBehaviour
                 isMapLoaded = true;
                 int mapIndex = (byte)PhotonNetwork.room.customProperties[MAP_NAME];
                 PhotonNetwork.isMessageQueueRunning = false;
-                this.@async = Application.LoadLevelAsync(this.allMaps[mapIndex].sceneFile.name);
+                this.async = Application.LoadLevelAsync(this.allMaps[mapIndex].sceneFile.name);
             }
         }
         else
