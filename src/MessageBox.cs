@@ -9,8 +9,7 @@ public class MessageBox
         Debug.Log(msg);
         // The label is created on the first Show and kept across scene loads.
         if (!msgbox) {
-            UILabel temp = GUIManager.singleton.InstantiateMessageBox();
-            msgbox = temp;
+            msgbox = GUIManager.singleton.InstantiateMessageBox();
             MonoBehaviour.DontDestroyOnLoad(msgbox.gameObject);
         }
 

@@ -36,9 +36,6 @@ public class Parameter_Info : MonoBehaviour
     /// </summary>
     void OnPhotonPlayerPropertiesChanged(object[] objs)
     {
-        PhotonPlayer player = objs[0] as PhotonPlayer;
-        ExitGames.Client.Photon.Hashtable customProps = objs[1] as ExitGames.Client.Photon.Hashtable;
-
         killLabel.text = PlayerCustomProp.singleton.killCount.ToString();
         deathLabel.text = PlayerCustomProp.singleton.deathCount.ToString();
     }
