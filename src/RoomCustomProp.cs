@@ -96,7 +96,7 @@ public class RoomCustomProp : MonoBehaviour
     public GameProgress gameProgress
     {
         get { return GetProp(GAME_PROGRESS, GameProgress.Interval); }
-        private set { Debug.Log(value);SetProp(GAME_PROGRESS, isValueOver(value)? value : GameProgress.Interval); }
+        private set { Debug.Log(value);SetProp(GAME_PROGRESS, isDefined(value)? value : GameProgress.Interval); }
     }
 
     /// <summary>ゲーム開始時刻</summary>
@@ -147,8 +147,8 @@ public class RoomCustomProp : MonoBehaviour
         PlayerCustomProp.singleton.KillDeathReset();
 
         // RoomCustomPropをオフラインでも保持し続けるように
-        var RoomCustomPrps = FindObjectsOfType<PhotonView>();
-        foreach (var item in RoomCustomPrps)
+        var photonViews = FindObjectsOfType<PhotonView>();
+        foreach (var item in photonViews)
             DontDestroyOnLoad(item.gameObject);
 
         Syncronize();
@@ -294,7 +294,7 @@ public class RoomCustomProp : MonoBehaviour
         Syncronize();
     }
 
-    bool isValueOver(GameProgress value)
+    bool isDefined(GameProgress value)
     {
         return System.Enum.IsDefined(typeof(GameProgress), value);
     }
